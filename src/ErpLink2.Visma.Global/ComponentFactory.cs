@@ -1,0 +1,10 @@
+using System;
+
+namespace Selletec.ErpLink.VismaGlobal
+{
+    public enum Action
+    {
+        Skip,
+        Update,
+    }
+}
