@@ -133,7 +133,7 @@ namespace Selletec.ErpLink.VismaGlobal
 
 	      switch ( searchMethod )
 	      {
-		      case SearchMethod.FetchNext:
+		      case SearchMethod.FetchFirst:
 			      return FetchNext();
 
 		      case SearchMethod.FetchLast:

@@ -1,3 +1,5 @@
+using Selletec.ErpLink.Common;
+
 namespace Selletec.ErpLink.VismaGlobal
 {
     using System;
