@@ -14,3 +14,4 @@ ALTER ROLE erplink PASSWORD 'erplink';
 SELECT 'CREATE DATABASE erplink OWNER erplink' WHERE NOT EXISTS (SELECT FROM pg_database WHERE datname = 'erplink')\gexec
 SQL
 
+dotnet test tests/Selletec.ErpLink.VismaGlobal.Tests

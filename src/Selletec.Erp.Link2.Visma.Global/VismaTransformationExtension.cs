@@ -440,7 +440,7 @@ namespace Selletec.ErpLink.VismaGlobal
             {
                 try
                 {
-                    string fifoEntry = this.GetFifoEntry( warehouceNo, article );
+                    string fifoEntry = this.GetFifoEntry( warehouceNo, article.Split( ':' )[ 0 ] );
                     if ( string.IsNullOrEmpty( fifoEntry ) )
                         return false;
                 }
