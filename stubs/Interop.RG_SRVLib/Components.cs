@@ -1,6 +1,6 @@
 // STAND-IN for the interop assembly of Visma Global's business-component server (rg_srv.exe):
 // the components and field enums that ErpLink uses. The first field of a component's enum is its key;
-// a field without FieldType holds text.
+// a field without FieldType, or a custom field (customID), holds text.
 using System;
 
 namespace RG_SRVLib

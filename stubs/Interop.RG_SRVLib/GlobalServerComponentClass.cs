@@ -119,8 +119,8 @@ namespace RG_SRVLib
 
 		internal static Type FieldType( int field )
 		{
-			var fields = _enums.Values.SelectMany( e => e ).First( e => Enum.IsDefined( e, field ) );
-			var attribute = fields.GetField( Enum.GetName( fields, field ) ).GetCustomAttributes( typeof( FieldTypeAttribute ), false ).Cast<FieldTypeAttribute>().FirstOrDefault();
+			var fields = _enums.Values.SelectMany( e => e ).FirstOrDefault( e => Enum.IsDefined( e, field ) );
+			var attribute = fields?.GetField( Enum.GetName( fields, field ) ).GetCustomAttributes( typeof( FieldTypeAttribute ), false ).Cast<FieldTypeAttribute>().FirstOrDefault();
 			return attribute == null ? typeof( string ) : attribute.Type;
 		}
 	}

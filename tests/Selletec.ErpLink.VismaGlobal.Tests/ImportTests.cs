@@ -38,7 +38,7 @@ public sealed class ImportTests : IDisposable
 	}
 
 	[Fact]
-	public void Import_UpdatesOnlyWhenAskedAndSkipsFieldsMarkedSkipUpdate()
+	public void Import_UpdatesOnlyWhenAskedSkipsFieldsMarkedSkipUpdateAndTakesCustomIds()
 	{
 		_folder.Import( Article( "", "<ART_Name>One</ART_Name>" ) );
 
@@ -48,7 +48,7 @@ public sealed class ImportTests : IDisposable
 		_folder.Import( Article( """ifExists="Update" clean="false" """, """<ART_Name skipUpdate="true">Three</ART_Name><ART_Price>5</ART_Price>""" ) );
 		Assert.Equal( "One", ArticleName( "A1" ) );
 
-		_folder.Import( Article( """ifExists="Update" """, "<ART_Name>Four</ART_Name>" ) );
+		_folder.Import( Article( """ifExists="Update" """, """<Name customID="1002">Four</Name>""" ) );
 		Assert.Equal( "Four", ArticleName( "A1" ) );
 	}
 
