@@ -75,13 +75,20 @@ namespace Selletec.ErpLink.Contracts
 			var session = importer as ISession;
 			session?.Open();
 
+			XslCompiledTransform transform = null;
+			if ( !string.IsNullOrEmpty( Settings.Xslt ) )
+			{
+				transform = new XslCompiledTransform();
+				transform.Load( Settings.Xslt );
+			}
+
 			foreach ( var file in files )
 			{
 				var document = new XmlDocument();
 				document.Load( file );
 
-				if ( !string.IsNullOrEmpty( Settings.Xslt ) )
-					document = Transform( document, importer as IExtensionProvider );
+				if ( transform != null )
+					document = Transform( document, transform, importer as IExtensionProvider );
 
 				Console.WriteLine( importer.Import( document ) );
 			}
@@ -89,11 +96,8 @@ namespace Selletec.ErpLink.Contracts
 			session?.Close();
 		}
 
-		private XmlDocument Transform( XmlDocument document, IExtensionProvider extensionProvider )
+		private static XmlDocument Transform( XmlDocument document, XslCompiledTransform transform, IExtensionProvider extensionProvider )
 		{
-			var transform = new XslCompiledTransform();
-			transform.Load( Settings.Xslt );
-
 			var arguments = new XsltArgumentList();
 			extensionProvider?.AddXsltExtensions( arguments );
 
