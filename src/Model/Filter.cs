@@ -36,7 +36,7 @@ namespace Selletec.ErpLink.VismaGlobal
 			if ( string.IsNullOrEmpty( str ) )
 				return filter;
 
-			foreach ( Match match in _conditionRegex.Matches( str ) )
+			foreach ( Match match in _conditionRegex.Matches( str.Replace( "__", "\n" ) ) )
 			{
 				filter._items.Add( FilterItem.Parse( match.Groups[ "Enum" ].Value, match.Groups[ "Field" ].Value, match.Groups[ "Value" ].Value ) );
 			}

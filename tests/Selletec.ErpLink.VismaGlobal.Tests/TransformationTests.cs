@@ -84,6 +84,13 @@ public sealed class TransformationTests : IDisposable
 		Assert.Equal( 1, extension.GetValue( "BC_Fifo", "Fifo_Properties.FIF_LotEntryNo", null, "FetchFirst" ) );
 		Assert.Equal( 2, extension.GetLastValue( "BC_Fifo", "Fifo_Properties.FIF_LotEntryNo" ) );
 		Assert.Equal( 1, extension.GetLastValueByMask( "BC_Fifo", "Fifo_Properties.FIF_LotEntryNo", "FIF_PurchasePrice", "^1$" ) );
+
+		_folder.Import( """
+			<components>
+			  <bc_fifo enum="Fifo_Properties" uniqueKey="FIF_LotEntryNo"><FIF_LotEntryNo>3</FIF_LotEntryNo><FIF_UnitInStock>3</FIF_UnitInStock><FIF_PurchasePrice>90</FIF_PurchasePrice></bc_fifo>
+			</components>
+			""" );
+		Assert.Equal( 3, Extension().GetValue( "BC_Fifo", "Fifo_Properties.FIF_LotEntryNo", "Fifo_Properties.FIF_UnitInStock=3__Fifo_Properties.FIF_PurchasePrice=90", "FetchFirst" ) );
 	}
 
 	public void Dispose() => _folder.Dispose();
