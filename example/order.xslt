@@ -25,7 +25,7 @@
           <xsl:variable name="line" select="." />
           <xsl:choose>
             <xsl:when test="visma:InStock(1, concat(@article, ':', @quantity))">
-              <!-- one line a FIFO lot, oldest first, and one for what the lots don't cover -->
+              <!-- one line a FIFO lot, oldest first -->
               <xsl:for-each select="visma:GetFifoData(1, @article, @quantity)/FifoData/*">
                 <AddLine />
                 <COL_ArticleNo enum="CustomerOrderLine_Properties"><xsl:value-of select="$line/@article" /></COL_ArticleNo>

@@ -30,7 +30,6 @@ namespace Selletec.ErpLink.VismaGlobal
 		      name.Substring( COMPONENT_API_PREFIX.Length ) : name;
 	      
 	      _component = factory.GetComponent( COMPONENT_API_PREFIX + _name );
-	      _name = name;
 	      _detailedLog = detailedLog;
       }
 
@@ -134,7 +133,7 @@ namespace Selletec.ErpLink.VismaGlobal
 	      switch ( searchMethod )
 	      {
 		      case SearchMethod.FetchFirst:
-			      return FetchNext();
+			      return FetchFirst();
 
 		      case SearchMethod.FetchLast:
 			      return FetchLast();

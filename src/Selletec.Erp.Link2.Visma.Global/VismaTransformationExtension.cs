@@ -440,8 +440,18 @@ namespace Selletec.ErpLink.VismaGlobal
             {
                 try
                 {
-                    string fifoEntry = this.GetFifoEntry( warehouceNo, article.Split( ':' )[ 0 ] );
+                    string[] info = article.Split( ':' );
+                    string fifoEntry = this.GetFifoEntry( warehouceNo, info[ 0 ] );
                     if ( string.IsNullOrEmpty( fifoEntry ) )
+                        return false;
+
+                    int remq = int.Parse( info[ 1 ] );
+                    IComponentProvider compFifo = _factory.GetComponent( "BC_Fifo" );
+                    FifoEntry entry;
+                    for ( bool firstFetch = true; remq > 0 && ( entry = FetchNextEntry( warehouceNo, info[ 0 ], remq, firstFetch, compFifo ) ) != null; firstFetch = false )
+                        remq -= Math.Max( entry.Quantity, 0 );
+
+                    if ( remq > 0 )
                         return false;
                 }
                 catch ( FormatException e )

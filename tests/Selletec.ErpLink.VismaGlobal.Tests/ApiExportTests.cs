@@ -40,7 +40,7 @@ public sealed class ApiExportTests : IDisposable
 				new VismaGlobalExportField { Name = "FIF_LotEntryNo", SkipRowValue = "^2$" },
 				new VismaGlobalLookupField
 				{
-					Name = "ART_Name", Label = "Name", Component = "Article",
+					Name = "ART_Name", Label = "Name", Component = "BC_Article",
 					SearchFields = { new VismaGlobalSearchField { Name = "ART_ArticleNo", Value = "NONE" } },
 				},
 			},

@@ -65,11 +65,12 @@ public sealed class TransformationTests : IDisposable
 	}
 
 	[Fact]
-	public void InStock_AnswersWhetherEveryArticleHasALot()
+	public void InStock_AnswersWhetherTheLotsOfEveryArticleHoldItsQuantity()
 	{
 		ImportExample();
 
-		Assert.True( Extension().InStock( 1, "EKSTRA:2" ) );
+		Assert.True( Extension().InStock( 1, "EKSTRA:8" ) );
+		Assert.False( Extension().InStock( 1, "EKSTRA:9" ) );
 		Assert.False( Extension().InStock( 1, "EKSTRA:2;FITTING:1" ) );
 	}
 
@@ -82,6 +83,10 @@ public sealed class TransformationTests : IDisposable
 		Assert.Equal( "Ekstra winter tyre", extension.GetValue( "BC_Article", "Article_Properties.ART_Name", "Article_Properties.ART_ArticleNo=EKSTRA", "FetchFirst" ) );
 		Assert.Equal( "", extension.GetValue( "BC_Article", "Article_Properties.ART_Name", "Article_Properties.ART_ArticleNo=NONE", "FetchFirst" ) );
 		Assert.Equal( 1, extension.GetValue( "BC_Fifo", "Fifo_Properties.FIF_LotEntryNo", null, "FetchFirst" ) );
+		var fifo = _folder.OpenFactory().GetComponent( "BC_Fifo" );
+		fifo.bcFetchLast( 0 );
+		Assert.True( ComponentHelper.Find( fifo, new Filter(), null, SearchMethod.FetchFirst ) );
+		Assert.Equal( 1, ComponentHelper.GetValue( fifo, "Fifo_Properties.FIF_LotEntryNo" ) );
 		Assert.Equal( 2, extension.GetLastValue( "BC_Fifo", "Fifo_Properties.FIF_LotEntryNo" ) );
 		Assert.Equal( 1, extension.GetLastValueByMask( "BC_Fifo", "Fifo_Properties.FIF_LotEntryNo", "FIF_PurchasePrice", "^1$" ) );
 

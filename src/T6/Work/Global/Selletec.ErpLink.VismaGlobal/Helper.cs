@@ -93,7 +93,7 @@ namespace Selletec.ErpLink.VismaGlobal
                 return FindByFilter(provider, filter);
             }
 
-            return searchMethod == SearchMethod.FetchLast ? provider.bcFetchLast(0) == 0 : searchMethod == SearchMethod.FetchFirst && provider.bcFetchNext(0) == 0;
+            return searchMethod == SearchMethod.FetchLast ? provider.bcFetchLast(0) == 0 : searchMethod == SearchMethod.FetchFirst && provider.bcFetchFirst(0) == 0;
         }
 
         /// <summary>
