@@ -445,13 +445,8 @@ namespace Selletec.ErpLink.VismaGlobal
                     if ( string.IsNullOrEmpty( fifoEntry ) )
                         return false;
 
-                    int remq = int.Parse( info[ 1 ] );
-                    IComponentProvider compFifo = _factory.GetComponent( "BC_Fifo" );
-                    FifoEntry entry;
-                    for ( bool firstFetch = true; remq > 0 && ( entry = FetchNextEntry( warehouceNo, info[ 0 ], remq, firstFetch, compFifo ) ) != null; firstFetch = false )
-                        remq -= Math.Max( entry.Quantity, 0 );
-
-                    if ( remq > 0 )
+                    XPathNodeIterator fifoData = this.GetFifoData( warehouceNo, info[ 0 ], int.Parse( info[ 1 ] ) );
+                    if ( fifoData.MoveNext() && fifoData.Current.SelectSingleNode( "FifoData/Remainder" ) != null )
                         return false;
                 }
                 catch ( FormatException e )
