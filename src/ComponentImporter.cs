@@ -58,7 +58,7 @@ namespace Selletec.ErpLink.VismaGlobal
         /// <summary>
         /// Type of enumeration of fields for component
         /// </summary>
-        public System.Type DefaultFieldEnum { get; private set; }
+        public Type DefaultFieldEnum { get; private set; }
         /// <summary>
         /// Action to undertake if component with the key already exists
         /// </summary>
@@ -103,7 +103,7 @@ namespace Selletec.ErpLink.VismaGlobal
             //checks "ifExists" attribute
             if (ComponentElement.HasAttribute(IF_EXISTS_ATTRIBUTE_NAME))
             {
-                Action = (Action)(object)ComponentHelper.ParseFieldEnum(typeof(Action), ComponentElement.GetAttribute(IF_EXISTS_ATTRIBUTE_NAME));
+                Action = (Action)ComponentHelper.ParseFieldEnum(typeof(Action), ComponentElement.GetAttribute(IF_EXISTS_ATTRIBUTE_NAME));
             }
             //checks clean attribute
             if (ComponentElement.HasAttribute(CLEAN_ATTRIBUTE_NAME))

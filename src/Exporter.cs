@@ -228,7 +228,7 @@ namespace Selletec.ErpLink.VismaGlobal
             var convertible = value as IConvertible;
             if (convertible != null) return convertible.ToString(System.Globalization.CultureInfo.InvariantCulture);
 
-            return value == null ? (string) null : value.ToString();
+            return value == null ? null : value.ToString();
         }
 
         #endregion

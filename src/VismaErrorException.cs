@@ -29,8 +29,7 @@ namespace Selletec.ErpLink.VismaGlobal
       {
 	      if ( string.IsNullOrEmpty( message ) )
 	      {
-		      const string resourceKeyPrefix = ERROR_RESOURCE_PREFIX;
-		      string resourceKey = resourceKeyPrefix + errorCode;
+		      string resourceKey = ERROR_RESOURCE_PREFIX + errorCode;
 
 		      message = Properties.Resources.ResourceManager.GetString( resourceKey, Properties.Resources.Culture );
 	      }

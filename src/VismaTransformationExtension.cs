@@ -19,7 +19,7 @@ namespace Selletec.ErpLink.VismaGlobal
 
         private readonly ComponentFactory _factory;
         private static readonly log4net.ILog _log = log4net.LogManager.GetLogger( typeof( VismaTransformationExtension ) );
-        private readonly bool _enablePurchaseProcessing = false;
+        private readonly bool _enablePurchaseProcessing;
         private static readonly Random _random = new Random( Environment.TickCount );
 
         public VismaTransformationExtension( ComponentFactory componentFactory, bool enablePurchaseProcessing )
@@ -490,9 +490,10 @@ namespace Selletec.ErpLink.VismaGlobal
         /// Purpose: used to find the first aoivailable unique number in GetUnusedCustomerNumber() method above 
         private static bool CheckCustomerExists( IComponentProvider component, int customerNumber )
         {
-            FilterItem filter1 = new FilterItem( ComponentHelper.ParseFieldEnum( "Customer_Properties", "CUS_CustomerNo" ), Convert.ToString( customerNumber ) );
-
-            Filter filter = new Filter( new[] { filter1 } );
+            Filter filter = new Filter( new[]
+            {
+                new FilterItem( ComponentHelper.ParseFieldEnum( "Customer_Properties", "CUS_CustomerNo" ), Convert.ToString( customerNumber ) )
+            } );
             return ComponentHelper.FindByFilter( component, filter );
         }
     }
