@@ -9,7 +9,7 @@ namespace Selletec.ErpLink.VismaGlobal
       private const string COMPONENT_API_PREFIX = "BC_";
       private const string FIELD_ENUM_SUFFIX = "_Properties";
 
-		private static readonly ILog _log = Logger.Get<ComponentWrapper>();
+		private static readonly ILog _log = LogManager.GetLogger( typeof( ComponentWrapper ) );
       
 		private readonly string _name;
       private readonly bool _detailedLog;
